@@ -1,0 +1,9 @@
+namespace ZalriRo {
+    
+    
+    /// <summary>
+    /// App
+    /// </summary>
+    public partial class App : global::System.Windows.Application {
+    }
+}
