@@ -3,6 +3,8 @@
 
 namespace ZalriRo.Tests {
     using System.IO;
+    using System.Net;
+    using System.Net.Sockets;
     using ZalriRo.Projects;
 
     internal static class TestFolders {
@@ -16,6 +18,17 @@ namespace ZalriRo.Tests {
             Preferences.FilePath = Path.Combine(folder, "preferences.json");
             Preferences.Load();
             return folder;
+        }
+
+        /// <summary>
+        /// A URL of a loopback port where nothing listens.
+        /// </summary>
+        public static string FreeLoopbackUrl() {
+            var listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            int port = ((IPEndPoint)listener.LocalEndpoint).Port;
+            listener.Stop();
+            return "http://127.0.0.1:" + port;
         }
     }
 }

@@ -1,6 +1,4 @@
 namespace ZalriRo.Tests {
-    using System.Net;
-    using System.Net.Sockets;
     using Xunit;
     using ZalriRo.Projects;
     using WebClient = ZalriRo.Projects.WebClient;
@@ -10,10 +8,7 @@ namespace ZalriRo.Tests {
         [Fact]
         public void NoServerGivesNullAndFalse() {
             TestFolders.Use();
-            var listener = new TcpListener(IPAddress.Loopback, 0);
-            listener.Start();
-            Preferences.ServerUrl = "http://127.0.0.1:" + ((IPEndPoint)listener.LocalEndpoint).Port;
-            listener.Stop();
+            Preferences.ServerUrl = TestFolders.FreeLoopbackUrl();
 
             Assert.Null(WebClient.SendGETWithResponse<string[]>("/api/Projekt/GetProjectInfos?FirmID=firm-1"));
             Assert.Null(WebClient.SendPOSTWithResponse<string[]>("/api/ApiLoginController/Login"));
