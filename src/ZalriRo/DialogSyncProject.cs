@@ -158,6 +158,7 @@ namespace ZalriRo {
                         System.Drawing.Image image = WebAPI.DownloadImage(Project.Uuid, imageName);
                         if (image != null) {
                             LocalStorage.SaveImage(Project.Uuid, missingLocalImages[i], image);
+                            image.Dispose();
                         } else {
                             downloadWarning = true;
                         }
@@ -240,6 +241,7 @@ namespace ZalriRo {
                         System.Drawing.Image image = WebAPI.DownloadImage(Project.Uuid, imageName);
                         if (image != null) {
                             LocalStorage.SaveImage(Project.Uuid, missingLocalImages[i], image);
+                            image.Dispose();
                         }
                     }
                 }
