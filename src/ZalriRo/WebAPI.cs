@@ -53,7 +53,7 @@ namespace ZalriRo {
             /// the loop.
             /// </summary>
             public IProjectsCloud.CloudProject ToCloudProject() {
-                IProjectsCloud.CloudProject temp = new CloudProject (
+                IProjectsCloud.CloudProject cloudProject = new CloudProject (
                     projectID,
                     name.TextFromBase64(),
                     isFavorite,
@@ -61,9 +61,9 @@ namespace ZalriRo {
                     [] 
                     );
                 foreach (var f in files) {
-                    temp.files.Add(f.itemID);
+                    cloudProject.files.Add(f.itemID);
                 }
-                return temp;
+                return cloudProject;
             } // let ToCloudProject
 
 
@@ -93,8 +93,7 @@ namespace ZalriRo {
                 DateTime dateTime = dateTimeOffset.UtcDateTime;
                 // Only one fractional digit is written, so milliseconds are cut to tenths, e.g.
                 // 1234 ms gives "1970-01-01T00:00:01.2Z".
-                String dateString = dateTime.ToString(@"yyyy-MM-ddTHH\:mm\:ss.fZ");
-                return dateString;
+                return dateTime.ToString(@"yyyy-MM-ddTHH\:mm\:ss.fZ");
             } // LastTimeChangedLongToString
 
 
@@ -206,7 +205,7 @@ namespace ZalriRo {
                 // A role and company are only stored on a successful response; any failure clears
                 // both so later calls do not use stale values.
                 CompanyID = response.firmID;
-                mUserRole = Projects.IProjectsCloud.UserRoleFromInt(response.group);
+                mUserRole = IProjectsCloud.UserRoleFromInt(response.group);
                 return true;
             }
             CompanyID = "";
@@ -288,8 +287,7 @@ namespace ZalriRo {
                 isTemplate = false,
                 firmId = companyID
             };
-            var success = WebClient.SendPOST(apiCommand, postData);
-            return success;
+            return WebClient.SendPOST(apiCommand, postData);
         } // WriteProject
 
 
@@ -318,8 +316,7 @@ namespace ZalriRo {
                 postList.Add(postData);
             }
 
-            var success = WebClient.SendPOST(apiCommand, postList);
-            return success;
+            return WebClient.SendPOST(apiCommand, postList);
         } // WriteTextItemList
 
 
@@ -342,8 +339,7 @@ namespace ZalriRo {
                 projectID = projectUuid
             };
 
-            var success = WebClient.SendPOST(apiCommand, postData);
-            return success;
+            return WebClient.SendPOST(apiCommand, postData);
         } // UploadImage
 
 
