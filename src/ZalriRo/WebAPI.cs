@@ -64,14 +64,14 @@ namespace ZalriRo {
                     cloudProject.files.Add(f.itemID);
                 }
                 return cloudProject;
-            } // let ToCloudProject
+            } // ToCloudProject
 
 
             /// <summary>
-            /// Umwandlung des time Strings vom Server eine long Zahl
+            /// Umwandlung des time Strings vom Server in eine long Zahl
             /// </summary>
             /// <param name="text">time String vom Server</param>
-            /// <returns>Long Zahl 1/1/1 </returns>
+            /// <returns>Long Zahl: Millisekunden seit 1.1.1970 UTC</returns>
             private long LastChangedStringToLong(string text) {
                 // RoundtripKind keeps the kind given by the string, so a trailing "Z" is read as
                 // UTC and the result is in Unix milliseconds, e.g. "1970-01-01T00:00:01Z" gives
@@ -84,9 +84,9 @@ namespace ZalriRo {
 
 
             /// <summary>
-            /// Umwandlung eines long Werts in den time String fr den Server
+            /// Umwandlung eines long Werts in den time String für den Server
             /// </summary>
-            /// <param name="value">long Zahl 1/1/1 </param>
+            /// <param name="value">long Zahl: Millisekunden seit 1.1.1970 UTC</param>
             /// <returns>Time String</returns>
             private string LastTimeChangedLongToString(long value) {
                 DateTimeOffset dateTimeOffset = DateTimeOffset.FromUnixTimeMilliseconds(value);
@@ -217,7 +217,7 @@ namespace ZalriRo {
         /// <summary>
         /// Request a list of projects from cloud server.
         /// </summary>
-        /// <returns>The pojects list or null</returns>
+        /// <returns>The projects list or null</returns>
         public static List<CloudProject> GetProjectsList() {
             string apiCommand = @"/api/Projekt/GetProjectInfos?FirmID=" + CompanyID;
 
